@@ -28,6 +28,15 @@ namespace Example
 				Engine.Frame(0.1f);
 		}
 
+		// Holds the key for the given frames, then releases it for one
+		public static void Press (string key, int frames)
+		{
+			Engine.Hold(key, true);
+			Run(frames);
+			Engine.Hold(key, false);
+			Run(1);
+		}
+
 		// Creates the SceneLoader that the plug-in waits for, and runs until the prompt is open
 		public static Night3D Open ()
 		{

@@ -26,10 +26,7 @@ Console.WriteLine("Version label: " + GameObject.Find("Main Menu/Version/Text").
 // G held one frame, released
 for (int i = 0; i < 2; i++)
 {
-	Engine.Hold("g", true);
-	Game.Run(1);
-	Engine.Hold("g", false);
-	Game.Run(1);
+	Game.Press("g", 1);
 	Light lighter = GameObject.Find("FirstPersonCharacter").GetComponent<Light>();
 	Console.WriteLine("Flashlight on: " + (lighter ? lighter.enabled.ToString() : "none"));
 }

@@ -27,14 +27,6 @@ public class Night3DTests
 		return night;
 	}
 
-	static void PressG (int frames)
-	{
-		Engine.Hold("g", true);
-		Game.Run(frames);
-		Engine.Hold("g", false);
-		Game.Run(1);
-	}
-
 	[Fact]
 	public void AttachesOnceSceneLoaderExists ()
 	{
@@ -141,9 +133,9 @@ public class Night3DTests
 		Night();
 		Light lighter = Assert.Single(Resources.FindObjectsOfTypeAll<Light>(), light => light.GetComponent<Camera>());
 		Assert.Equal(("FirstPersonCharacter", LightType.Spot, false), (lighter.name, lighter.type, lighter.enabled));
-		PressG(10);
+		Game.Press("g", 10);
 		Assert.True(lighter.enabled);
-		PressG(1);
+		Game.Press("g", 1);
 		Assert.False(lighter.enabled);
 	}
 }
