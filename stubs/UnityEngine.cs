@@ -209,12 +209,13 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public float intensity;
+		// A new light shines white at intensity 1, as the engine's does
+		public float intensity = 1f;
 		public float range;
 		public LightType type;
 		public float innerSpotAngle;
 		public float spotAngle;
-		public Color color;
+		public Color color = new Color(1f, 1f, 1f, 1f);
 		public LightShadows shadows;
 	}
 
