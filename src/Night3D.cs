@@ -247,7 +247,7 @@ namespace td2night3d
 			prevG = currG;
 
 			// The light is written only when the toggle state changes.
-			if (prevlighterOn != lighterOn && !!lighter)
+			if (prevlighterOn != lighterOn && lighter)
 			{
 				Debug.Log(lighter);
 				lighter.enabled = lighterOn;
@@ -256,7 +256,7 @@ namespace td2night3d
 
 			// The heavy scene scans run here at most every 5 s; before consent, only the prompt is
 			// shown, once.
-			if (this.updatePeriod > 5f)
+			if (updatePeriod > 5f)
 			{
 				if (enabled)
 				{
