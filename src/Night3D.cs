@@ -197,8 +197,8 @@ namespace td2night3d
 				Text title = o3_window.GetChild(3).gameObject.GetComponent<Text>();
 				title.text = "Night3D Mod";
 				// Text
-				GameObject to_test = GameObject.Find("Main Menu/Rules(Clone)/Window/Content/Rules/List/Content/Text");
-				Text text = to_test.GetComponent<Text>();
+				GameObject textGO = GameObject.Find("Main Menu/Rules(Clone)/Window/Content/Rules/List/Content/Text");
+				Text text = textGO.GetComponent<Text>();
 				text.text = "Dzięki za korzystanie z mojego moda!\n\nPrzed rozpoczęciem gry, musisz zapoznać się z kilkoma ważnymi sprawami:\n\n- z moda można korzystać tylko w trybie singleplayer. Zarząd TD2 uznał, że jazda multiplayer byłaby zbyt niebezpieczna, więc niestety trzeba się dostosować. Jeśli jednak jakimś cudem ominiesz zabezpieczenia moda (do czego nie zachęcam), wiedz, że jedziesz tylko i wyłącznie na własną odpowiedzialność i NIE WOLNO ci się powoływać na używanie modyfikacji w przypadku jakiegoś incydentu!\n\n- niektóre semafory, tarcze, wskaźniki mogą nie być dobrze widoczne w trybie nocnym - zachowaj szczególną ostrożność, a najlepiej włącz Asystenta Prędkości w ustawieniach gry\n\n- w trybie pierwszoosobowym (poza kabiną pojazdu) istnieje możliwość włączenia latarki klawiszem 'G'. Może ci się przydać\n\n- gra nie jest przystosowana do trybu nocnego. Spodziewaj się dziwnych błędów graficznych, świecąch ławek na peronach itp.\n\n- mod jest kompatybilny z wersją symulatora 2022.1.1. Właściwie nie wiem co się stanie, gdy spróbujesz uruchomić go na innych wersjach\n\n- w niedalekiej przyszłości podobno ma się pojawić oficjalny tryb nocny, wtedy moja modyfikacja prawdopodobnie nie będzie już potrzebna, póki co mamy co mamy\n\nCzy mimo to chcesz korzystać z moda w tej sesji (do ponownego uruchomienia gry)? \nWybranie opcji \"Tak\" zablokuje multiplayer i aktywuje moda.\nWybranie opcji \"Nie\" pozostawi grę niezmodyfikowaną\n\npozdrawiamm, galratra ^^";
 				// Button1
 				Button b1 = o3_window.GetChild(1).gameObject.GetComponent<Button>();
@@ -224,8 +224,8 @@ namespace td2night3d
 			// Lock Multiplayer
 			if (state)
 			{
-				GameObject button2 = GameObject.Find("Main Menu/Mode/Layout/Multiplayer");
-				button2.GetComponent<Button>().interactable = false;
+				GameObject multiplayer = GameObject.Find("Main Menu/Mode/Layout/Multiplayer");
+				multiplayer.GetComponent<Button>().interactable = false;
 			}
 		}
 
