@@ -142,7 +142,7 @@ namespace td2night3d
 				if (vers != null)
 				{
 					Text vertext = vers.GetComponent<Text>();
-					vertext.text += "\nNight3D Mod v1.5.1";
+					vertext.text += "\nNight3D Mod v" + PluginInfo.PLUGIN_VERSION;
 					staticChanged = true;
 				}
 			}
