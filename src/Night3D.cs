@@ -170,7 +170,7 @@ namespace td2night3d
 		public void ShowPrompt ()
 		{
 			// Copy rules menu for customization, because why not
-			Object[] allWindows = Resources.FindObjectsOfTypeAll<ScrollRect>();
+			ScrollRect[] allWindows = Resources.FindObjectsOfTypeAll<ScrollRect>();
 			foreach (ScrollRect window in allWindows)
 			{
 				Transform wintran = window.gameObject.transform;
